@@ -13,22 +13,22 @@ namespace SCFAUnitStatsToJson
             // get unit path
             var locPath = Directory.GetCurrentDirectory().Replace(@"UnitStatsToJson", "");
 
-            Console.WriteLine(locPath + @"\hook\units\");
+            Console.WriteLine(Path.Combine(locPath, "hook", "units"));
 
             Console.WriteLine(Directory.GetCurrentDirectory());
 
 
             var list = new List<Unit>();
 
-            var directories = Directory.GetDirectories(locPath + @"\hook\units\");
+            var directories = Directory.GetDirectories(Path.Combine(locPath, "hook", "units"));
             foreach(var dir in directories)
-                if (File.Exists(dir + @"\" + dir.Split('\\').Last() + "_unit.bp"))
-                list.Add(ReadFile(dir + @"\" + dir.Split('\\').Last() + "_unit.bp"));
+                if (File.Exists(Path.Combine(dir, Path.GetFileName(dir) + "_unit.bp")))
+                list.Add(ReadFile(Path.Combine(dir, Path.GetFileName(dir) + "_unit.bp")));
 
 
             string jsonByString = JsonConvert.SerializeObject(list);
 
-            var file = new StreamWriter(locPath + @"\json\unitdb.json");
+            var file = new StreamWriter(Path.Combine(locPath, "json", "unitdb.json"));
             file.Write(jsonByString);
             file.Close();
         }
@@ -42,7 +42,7 @@ namespace SCFAUnitStatsToJson
             unit.categories = new List<String>();
             Weapon currentWeapon = null;
 
-            unit.Code = path.Split('\\')[path.Split('\\').Count() - 1].Split('.')[path.Split('\\')[path.Split('\\').Count() - 1].Split('.').Count() - 2];
+            unit.Code = path.Split(Path.DirectorySeparatorChar)[path.Split(Path.DirectorySeparatorChar).Count() - 1].Split('.')[path.Split(Path.DirectorySeparatorChar)[path.Split(Path.DirectorySeparatorChar).Count() - 1].Split('.').Count() - 2];
             Console.WriteLine(unit.Code);
 
             var sr = new StreamReader(path);
