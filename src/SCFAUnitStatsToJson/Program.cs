@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -101,7 +102,7 @@ namespace SCFAUnitStatsToJson
         public static string GetValue(string line)
         {
             var v = line.Split('=')[1].Trim().Split(',')[0];
-            v = v.Replace('.', ',');
+            v = v.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
             return v;
         }
 
