@@ -85,7 +85,7 @@ namespace SCFAUnitStatsToJson
                     if (line.Contains("}"))
                         categories = false;
                     else
-                        unit.categories.Add(line.Replace(",", "").Replace("'", ""));
+                        unit.categories.Add(line.Replace(",", "").Replace("'", "").Trim());
                 }
                     
 
@@ -175,10 +175,10 @@ namespace SCFAUnitStatsToJson
                 unit.MaxSpeed = Convert.ToDouble(GetValue(line));
             if (GetKey(line) == "TurnRate")
                 unit.TurnRate = Convert.ToDouble(GetValue(line));
-            if (GetKey(line) == "TurnRate")
-                unit.TurnRate = Convert.ToDouble(GetValue(line));
-            if (GetKey(line) == "TurnRate")
-                unit.TurnRate = Convert.ToDouble(GetValue(line));
+            if (GetKey(line) == "RadarRadius")
+                unit.RadarRadius = Convert.ToDouble(GetValue(line));
+            if (GetKey(line) == "OmniRadius")
+                unit.OmniRadius = Convert.ToDouble(GetValue(line));
         }
     }
 
